@@ -217,7 +217,7 @@ namespace AdEnoughTray.Common
                     throw new ArgumentException("Invalid property name", propertyName);
 
                 value = property.GetValue(this);
-                this._values.Add(propertyName, value);
+                this._values[propertyName] = value;
             }
 
             return value;
