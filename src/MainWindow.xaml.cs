@@ -61,7 +61,7 @@ namespace AdEnoughTray
             this.Left = workingArea.Right - (Width + 20);
             this.Top = workingArea.Bottom - (Height + 10);
 
-            this.Visibility = this.Visibility == Visibility.Collapsed ? Visibility.Visible : Visibility.Collapsed;
+            this.Visibility = this.Visibility != Visibility.Visible ? Visibility.Visible : Visibility.Collapsed;
             this.Activate();
         }
 

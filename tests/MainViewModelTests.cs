@@ -1,6 +1,11 @@
 namespace AdEnoughTray.Tests
 {
+    using System;
     using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Text.RegularExpressions;
+    using System.Xml.Linq;
     using ViewModels;
     using Xunit;
 
@@ -42,6 +47,20 @@ namespace AdEnoughTray.Tests
             viewModel.HideIconCommand.Execute(null);
             Assert.Equal(1, shutDowns);
             Assert.Equal(1, hides);
+        }
+
+        [Fact]
+        public void PanelBindsItsControlsToViewModelMembers()
+        {
+            var xaml = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "MainWindow.xaml"));
+            var paths = xaml.Descendants().Attributes()
+                .Select(attribute => Regex.Match(attribute.Value, @"^\{Binding (\w+)\}$"))
+                .Where(match => match.Success)
+                .Select(match => match.Groups[1].Value)
+                .ToList();
+
+            Assert.Equal(new[] { "IsAdBlockerActivated", "ShutDownCommand", "HideIconCommand" }, paths);
+            Assert.All(paths, path => Assert.NotNull(typeof(MainViewModel).GetProperty(path)));
         }
     }
 }
