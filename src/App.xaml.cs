@@ -4,6 +4,7 @@ namespace AdEnoughTray
     using System;
     using System.Diagnostics;
     using System.Runtime.InteropServices;
+    using System.Security.Principal;
     using System.Threading;
     using System.Windows;
 
@@ -58,6 +59,15 @@ namespace AdEnoughTray
                     }
                 }
 
+                // The killed instance abandons the mutex: take it over, so that a later start finds it owned
+                try
+                {
+                    mutex.WaitOne();
+                }
+                catch (AbandonedMutexException)
+                {
+                }
+
                 App app = new App();
                 lock (applicationLoaderLock)
                     LoadResources();
@@ -77,9 +87,9 @@ namespace AdEnoughTray
                     {
                         TaskDefinition td = TaskService.Instance.NewTask();
                         td.Principal.RunLevel = TaskRunLevel.Highest;
-                        td.Principal.LogonType = TaskLogonType.ServiceAccount;
-                        td.Principal.UserId = "SYSTEM";
-                        BootTrigger trig = new BootTrigger();
+                        td.Principal.LogonType = TaskLogonType.InteractiveToken;
+                        td.Principal.UserId = WindowsIdentity.GetCurrent().Name;
+                        LogonTrigger trig = new LogonTrigger { UserId = td.Principal.UserId };
                         td.Triggers.Add(trig);
                         td.RegistrationInfo.Description = "AdEnough starter";
                         td.Settings.Enabled = true;
