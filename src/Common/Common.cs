@@ -97,7 +97,7 @@ namespace AdEnoughTray.Common
     {
         public ViewModelBase ViewToShow { get; private set; }
         public bool Show { get; private set; }
-        public bool IsSecondPupupActive { get; private set; }
+        public bool IsSecondPopupActive { get; private set; }
 
         public double? LeftOffset { get; private set; }
         public double? BottomOffset { get; private set; }
@@ -114,7 +114,7 @@ namespace AdEnoughTray.Common
             this.BottomOffset = bottomOffset;
             this.TopOffset = topOffset;
             this.RightOffset = rightOffset;
-            this.IsSecondPupupActive = isSecondPopupActive;
+            this.IsSecondPopupActive = isSecondPopupActive;
             this.IsModal = isModal;
         }
     }
