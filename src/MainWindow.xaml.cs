@@ -101,7 +101,7 @@ namespace AdEnoughTray
             // Non-admin users cannot change the state: restore current button activation (cancel the click)
             if (!_viewModel.IsAdminUser)
             {
-                adb.IsChecked = _viewModel.IsAdBlockerActivated;
+                adBlockerToggle.IsChecked = _viewModel.IsAdBlockerActivated;
             }
         }
 
